@@ -356,6 +356,9 @@ namespace Server
 		{
 			// Replaces the list box instead of resetting it, so nothing is selected afterwards;
 			// the settings below must match InitializeComponent.
+			// Under Mono a disposed list box still follows its data source, so it is unbound first.
+			CourseListBox.SelectedIndexChanged -= new System.EventHandler(this.CourseListBox_SelectedIndexChanged);
+			CourseListBox.DataSource = null;
 			CourseListBox.Dispose();
 			CourseListBox = new System.Windows.Forms.ListBox();
 			CourseListBox.ClearSelected();
@@ -378,6 +381,8 @@ namespace Server
 		{
 			// Same replacement as the course list; needs a selected course, as curCourse is read
 			// below.
+			CourseUserBox.SelectedIndexChanged -= new System.EventHandler(this.CourseUserBox_SelectedIndexChanged);
+			CourseUserBox.DataSource = null;
 			CourseUserBox.Dispose();
 			CourseUserBox = new System.Windows.Forms.ListBox();
 			CourseUserBox.ClearSelected();

@@ -1,0 +1,110 @@
+using System;
+using System.IO;
+using System.Windows.Forms;
+using Xunit;
+using static Server.Tests.Helpers;
+
+namespace Server.Tests
+{
+	/// <summary>
+	/// The Courses and Users tabs loaded as ServerMain loads them, driven through their own
+	/// controls, each change read back from the file.
+	/// </summary>
+	public class ListControlTests : IDisposable
+	{
+		string file = Path.GetTempFileName();
+		Form host;
+
+		public void Dispose()
+		{
+			if (host != null)
+				host.Dispose();
+			File.Delete(file);
+		}
+
+		CourseListControl Courses(CourseList cl)
+		{
+			CourseListControl c = new CourseListControl();
+			c.LoadList(cl, file);
+			host = Host(c);
+			return c;
+		}
+
+		// The controls replace their list boxes on a refresh, so each is looked up anew.
+		static void Select(Control c, string list, int index)
+		{
+			Field<ListBox>(c, list).SelectedIndex = index;
+		}
+
+		static void Click(Control c, string name)
+		{
+			object o = Field<object>(c, name);
+			if (o is MenuItem)
+				((MenuItem) o).PerformClick();
+			else
+				((Button) o).PerformClick();
+		}
+
+		[Fact]
+		public void CourseEditsAreShownAndSavedOnTheNextSelection()
+		{
+			CourseListControl c = Courses(Helpers.Courses());
+			Select(c, "CourseListBox", 0);
+			Select(c, "CourseListBox", 1);
+			Assert.Equal("Networks", Field<TextBox>(c, "CourseNameBox").Text);
+			Assert.Equal("CS 202", Field<TextBox>(c, "CourseIDBox").Text);
+			Assert.Equal("prof", Field<TextBox>(c, "CourseAdminBox").Text);
+			Field<TextBox>(c, "CourseNameBox").Text = "Routing";
+			Field<TextBox>(c, "CourseAdminBox").Text = "dean";
+			Select(c, "CourseListBox", 0);
+			Assert.Single(Field<ListBox>(c, "CourseUserBox").Items);
+			Course saved = CourseList.GetList(file)[1];
+			Assert.Equal("Routing", saved.Name);
+			Assert.Equal("dean", saved.Administrator);
+		}
+
+		[Fact]
+		public void AddAndDeleteCourseFromTheMenu()
+		{
+			CourseListControl c = Courses(new CourseList());
+			Click(c, "AddCourseMenuItem");
+			Click(c, "AddCourseMenuItem");
+			Assert.Equal("NEW 101.002", CourseList.GetList(file)[1].ID);
+			Select(c, "CourseListBox", 0);
+			Click(c, "DeleteCourseMenuItem");
+			CourseList saved = CourseList.GetList(file);
+			Assert.Single(saved);
+			Assert.Equal("NEW 101.002", saved[0].ID);
+		}
+
+		[Fact]
+		public void AddAndRemoveStudentOfACourse()
+		{
+			CourseListControl c = Courses(Helpers.Courses());
+			Select(c, "CourseListBox", 0);
+			Field<TextBox>(c, "NewUserBox").Text = "bob";
+			Click(c, "AddUserButton");
+			Assert.True(CourseList.GetList(file)[0].ContainsUser("bob"));
+			Field<TextBox>(c, "NewUserBox").Text = "";
+			Select(c, "CourseUserBox", 1);
+			Assert.Equal("bob", Field<TextBox>(c, "NewUserBox").Text);
+			Click(c, "DeleteUserButton");
+			Course saved = CourseList.GetList(file)[0];
+			Assert.False(saved.ContainsUser("bob"));
+			Assert.True(saved.ContainsUser("ann"));
+		}
+
+		[Fact]
+		public void ListsReadBackAsWrittenAndAMissingFileIsEmpty()
+		{
+			Helpers.Users().SaveList(file);
+			User ann = UserList.GetList(file)["ann"];
+			Assert.Equal(new[] { "Ann Smith", "123-45-6789", "secret", "CS 101" }, new[] { ann.Name, ann.SID, ann.Password, ann.CoursesEnrolled[0] });
+			Helpers.Courses().SaveList(file);
+			Course c = CourseList.GetList(file)["CS 101"];
+			Assert.Equal(new[] { "Intro", "prof", "ann" }, new[] { c.Name, c.Administrator, c.UsersEnrolled[0] });
+			Assert.Empty(UserList.GetList(file + ".missing"));
+			Assert.Empty(CourseList.GetList(file + ".missing"));
+		}
+	}
+}

@@ -1,0 +1,108 @@
+using System;
+using System.Collections;
+using System.Net.Sockets;
+using Xunit;
+using static Server.Tests.Helpers;
+
+namespace Server.Tests
+{
+	/// <summary>
+	/// A ServerProtocol with its two lists, as ServerMain joins it, on a loopback port.
+	/// </summary>
+	public class ProtocolTests : IDisposable
+	{
+		ServerProtocol server = new ServerProtocol();
+		ArrayList names = ArrayList.Synchronized(new ArrayList());
+		TcpClient a, b;
+
+		public ProtocolTests()
+		{
+			server.userList = Users();
+			server.courseList = Courses();
+			server.OnUserAdd += new UserAdd(name => names.Add(name));
+			server.OnUserDelete += new UserDelete(name => names.Remove(name));
+			server.OnLogEvent += new AddLogEvent(entry => { });
+			int port = FreePort();
+			server.StartServer(port);
+			a = Connect(port);
+			b = Connect(port);
+		}
+
+		public void Dispose()
+		{
+			server.StopServer();
+		}
+
+		void Nick(TcpClient c, string nick)
+		{
+			Say(c, "\x05" + nick);
+			Expect(c, "L" + nick);
+		}
+
+		[Fact]
+		public void ChatGoesToEveryClient()
+		{
+			string name = a.Client.LocalEndPoint.ToString();
+			Say(a, "\0hello");
+			Expect(a, "F[ " + name + " ] hello");
+			Expect(b, "F[ " + name + " ] hello");
+		}
+
+		[Fact]
+		public void NicknameRenamesTheClient()
+		{
+			string old = a.Client.LocalEndPoint.ToString();
+			Nick(a, "ann");
+			WaitFor(() => names.Contains("ann") && !names.Contains(old));
+			Say(a, "\0hi");
+			Expect(a, "F[ ann ] hi");
+		}
+
+		[Fact]
+		public void PasswordOfTheLoginIsAccepted()
+		{
+			Nick(a, "ann");
+			Say(a, "\x06secret");
+			Expect(a, "Mann");
+		}
+
+		[Fact]
+		public void WrongPasswordOrUnknownLoginIsRefused()
+		{
+			Nick(a, "ann");
+			Say(a, "\x06hunter2");
+			Expect(a, "Nann");
+			Nick(b, "nobody");
+			Say(b, "\x06secret");
+			Expect(b, "Nnobody");
+		}
+
+		[Fact]
+		public void CourseListingNamesEveryCourse()
+		{
+			Say(a, "\x14");
+			Expect(a, "dCS 101\0CS 202\0");
+		}
+
+		[Fact]
+		public void LecturerJoinGetsTheMembersWithNoBroadcast()
+		{
+			Nick(a, "ann");
+			Say(a, "\r" + "CS 101");
+			Expect(a, "^CS 101\x01" + "ann\x01");
+			Say(b, "\0next");
+			Expect(b, "F[ " + b.Client.LocalEndPoint + " ] next");
+		}
+
+		[Fact]
+		public void ClientThatLeavesIsAnnouncedAndOthersStay()
+		{
+			Nick(a, "ann");
+			a.Close();
+			Expect(b, "`ann");
+			WaitFor(() => !names.Contains("ann") && names.Count == 1);
+			Say(b, "\0alone");
+			Expect(b, "F[ " + b.Client.LocalEndPoint + " ] alone");
+		}
+	}
+}
