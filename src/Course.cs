@@ -108,6 +108,8 @@ namespace Server
 		public bool LectureLogin(string user, string course)
 		{
 			Course c = this[course];
+			if (c == null)
+				return false;
 			return c.LectureLogin(user);
 		}
 		public Course_EnrolledUsers GetLectureUserList(string course)

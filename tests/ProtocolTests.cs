@@ -85,6 +85,23 @@ namespace Server.Tests
 		}
 
 		[Fact]
+		public void StudentJoinsOnlyAnExistingCourseHeIsEnrolledIn()
+		{
+			Nick(a, "ann");
+			Say(a, "\x15" + "CS 101");
+			Expect(a, "^CS 101\x01" + "ann\x01" + "_CS 101\0ann");
+			Expect(b, "_CS 101\0ann");
+			Nick(b, "bob");
+			Say(b, "\x15" + "CS 101");
+			Expect(b, "]CS 101");
+			Say(b, "\x15" + "NOPE");
+			Expect(b, "]NOPE");
+			Say(b, "\0still here");
+			Expect(b, "F[ bob ] still here");
+			Expect(a, "F[ bob ] still here");
+		}
+
+		[Fact]
 		public void LecturerJoinGetsTheMembersWithNoBroadcast()
 		{
 			Nick(a, "ann");
