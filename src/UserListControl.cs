@@ -323,6 +323,7 @@ namespace Server
 		{
 			list.Add(new User("New User","New User","###-##-####"));
 			RefreshUserList();
+			list.SaveList(UserDataFile);
 		}
 
 		private void DeleteUserItem_Click(object sender, System.EventArgs e)
@@ -334,6 +335,7 @@ namespace Server
 			list.Remove(hold);
 			curUser=null;
 			RefreshUserList();
+			list.SaveList(UserDataFile);
 		}
 
 		bool UserSIDBoxActive=false;
@@ -377,6 +379,7 @@ namespace Server
 			if (curUser==null)
 				return;
 			curUser.Password="qwerty123";
+			list.SaveList(UserDataFile);
 			MessageBox.Show(ParentForm,
 				curUser.Login+" password changed to \"qwerty123\"",
 				"Password Reset",
