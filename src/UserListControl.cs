@@ -401,8 +401,10 @@ namespace Server
 			// An empty course name or no selected user means there is nothing to remove.
 			if (NewCourseBox.Text=="" || curUser==null)
 				return;
+			// Clearing the selection copies the list's text into the box, so the course is read first.
+			string hold=NewCourseBox.Text;
 			UserCourseBox.ClearSelected();
-			curUser.RemoveCourse(NewCourseBox.Text);
+			curUser.RemoveCourse(hold);
 			RefreshCourseList();
 			NewCourseBox.Text="";
 			list.SaveList(UserDataFile);
@@ -419,6 +421,9 @@ namespace Server
 		/// </summary>
 		private void RefreshCourseList()
 		{
+			// Under Mono a disposed list box still follows its data source, so it is unbound first.
+			UserCourseBox.SelectedIndexChanged -= new System.EventHandler(UserCourseBox_SelectedIndexChanged);
+			UserCourseBox.DataSource=null;
 			UserCourseBox.Dispose();
 			UserCourseBox = new ListBox();
 			UserCourseBox.IntegralHeight = false;
@@ -442,6 +447,8 @@ namespace Server
 		/// </summary>
 		private void RefreshUserList()
 		{
+			UserListBox.SelectedIndexChanged -= new System.EventHandler(UserListBox_SelectedIndexChanged);
+			UserListBox.DataSource=null;
 			UserListBox.Dispose();
 			UserListBox = new ListBox();
 			UserListBox.ContextMenu = this.UserListMenu;

@@ -30,6 +30,14 @@ namespace Server.Tests
 			return c;
 		}
 
+		UserListControl Users(UserList ul)
+		{
+			UserListControl c = new UserListControl();
+			c.LoadList(ul, file);
+			host = Host(c);
+			return c;
+		}
+
 		// The controls replace their list boxes on a refresh, so each is looked up anew.
 		static void Select(Control c, string list, int index)
 		{
@@ -92,6 +100,82 @@ namespace Server.Tests
 			Course saved = CourseList.GetList(file)[0];
 			Assert.False(saved.ContainsUser("bob"));
 			Assert.True(saved.ContainsUser("ann"));
+		}
+
+		[Fact]
+		public void UserEditsAreShownAndSavedOnTheNextSelection()
+		{
+			UserListControl c = Users(Helpers.Users());
+			Select(c, "UserListBox", 0);
+			Select(c, "UserListBox", 1);
+			Assert.Equal("Bob Jones", Field<TextBox>(c, "UserNameBox").Text);
+			Assert.Equal("bob", Field<TextBox>(c, "UserLoginBox").Text);
+			TextBox sid = Field<TextBox>(c, "UserSIDBox");
+			sid.Text = "";
+			foreach (char digit in "111223333")
+				sid.Text += digit;
+			Assert.Equal("111-22-3333", sid.Text);
+			Field<TextBox>(c, "UserNameBox").Text = "Robert Jones";
+			Select(c, "UserListBox", 0);
+			Assert.Equal("CS 101", Field<ListBox>(c, "UserCourseBox").Items[0].ToString());
+			User saved = UserList.GetList(file)[1];
+			Assert.Equal("Robert Jones", saved.Name);
+			Assert.Equal("111-22-3333", saved.SID);
+		}
+
+		[Fact]
+		public void AddAndDeleteUserFromTheMenu()
+		{
+			UserListControl c = Users(Helpers.Users());
+			Click(c, "AddUserItem");
+			Assert.Equal("New User", UserList.GetList(file)[2].Login);
+			Select(c, "UserListBox", 2);
+			Assert.Equal("New User", Field<TextBox>(c, "UserLoginBox").Text);
+			Click(c, "DeleteUserItem");
+			UserList saved = UserList.GetList(file);
+			Assert.Equal(2, saved.Count);
+			Assert.Null(saved["New User"]);
+		}
+
+		[Fact]
+		public void ResetPasswordStoresTheDefaultAndSaysSo()
+		{
+			UserListControl c = Users(Helpers.Users());
+			Select(c, "UserListBox", 0);
+			string shown = null;
+			Timer t = new Timer();
+			t.Interval = 50;
+			t.Tick += delegate
+			{
+				foreach (Form f in Application.OpenForms)
+					if (f.Text == "Password Reset")
+					{
+						shown = f.Text;
+						f.Close();
+						return;
+					}
+			};
+			t.Start();
+			Click(c, "ResetPasswordButton");
+			t.Stop();
+			Assert.Equal("Password Reset", shown);
+			Assert.True(UserList.GetList(file).CheckPassword("ann", "qwerty123"));
+		}
+
+		[Fact]
+		public void AddAndRemoveCourseOfAUser()
+		{
+			UserListControl c = Users(Helpers.Users());
+			Select(c, "UserListBox", 0);
+			Field<TextBox>(c, "NewCourseBox").Text = "CS 202";
+			Click(c, "AddCourseButton");
+			Assert.Equal("CS 202", UserList.GetList(file)[0].CoursesEnrolled[1]);
+			Field<TextBox>(c, "NewCourseBox").Text = "";
+			Select(c, "UserCourseBox", 1);
+			Click(c, "DeleteCourseButton");
+			User saved = UserList.GetList(file)[0];
+			Assert.Single(saved.CoursesEnrolled);
+			Assert.Equal("CS 101", saved.CoursesEnrolled[0]);
 		}
 
 		[Fact]
