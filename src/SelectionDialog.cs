@@ -46,6 +46,7 @@ namespace Server
 			// 
 			// OK_Button
 			// 
+			this.OK_Button.DialogResult = System.Windows.Forms.DialogResult.OK;
 			this.OK_Button.Location = new System.Drawing.Point(4, 100);
 			this.OK_Button.Name = "OK_Button";
 			this.OK_Button.Size = new System.Drawing.Size(52, 23);
