@@ -102,8 +102,6 @@ namespace Server.Tests
 			{
 				WaitFor(() => c.Available > 0);
 				int n = c.GetStream().Read(b, 0, b.Length);
-				if (n == 0)
-					break;
 				got += Encoding.ASCII.GetString(b, 0, n);
 			}
 			Assert.Equal(expected, got);
