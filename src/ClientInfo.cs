@@ -18,6 +18,7 @@ namespace Server
 		private string	ClientMessage = "";
 		
 		public bool		Connected = true;
+		public bool		LoggedIn = false;
 		
 		/// <summary>
 		/// Appends and returns the whole buffer, which keeps growing until ClearMessage is called.

@@ -91,9 +91,9 @@ namespace Server
 					return new CourseList();
 				return ret;
 			}
-			catch {
-				// A missing or unreadable file, or bad XML, gives an empty list rather than an
-				// exception.
+			catch (System.IO.FileNotFoundException) {
+				// A missing file gives an empty list; an unreadable file or bad XML throws, so
+				// that no later save writes over it.
 				return new CourseList();
 			}
 		}

@@ -377,11 +377,28 @@ namespace Server
 		}
 		private void LoadThreadStart()
 		{
+			//Controls are only changed on the thread that made them; while the form loads, Mono's
+			//form still says no Invoke is required, so its tab control is asked
+			if(tabControl1.InvokeRequired)
+			{
+				tabControl1.Invoke(new ThreadStart(LoadThreadStart));
+				return;
+			}
 			this.Text=this.Text+" *** Loading ***";
 			this.Cursor=Cursors.AppStarting;
 			//Load in Lists
-			userList=UserList.GetList(UserDataFile);
-			courseList=CourseList.GetList(CourseDataFile);
+			try
+			{
+				userList=UserList.GetList(UserDataFile);
+				courseList=CourseList.GetList(CourseDataFile);
+			}
+			catch(Exception ex)
+			{
+				//A file that can't be read is kept as it is, and nothing starts
+				MessageBox.Show(ex.Message);
+				Close();
+				return;
+			}
 			userListControl1.LoadList(userList,UserDataFile);
 			courseListControl1.LoadList(courseList,CourseDataFile);
 			server.courseList=this.courseList;
@@ -392,18 +409,34 @@ namespace Server
 		}
 		private void server_OnUserAdd(string name)
 		{
+			if(InvokeRequired)
+			{
+				Invoke(new UserAdd(server_OnUserAdd),new object[]{name});
+				return;
+			}
 			UserBox.Items.Add(name);
 			NumUserLabel.Text=UserBox.Items.Count.ToString();
 		}
 
 		private void server_OnLogEvent(string entry)
 		{
+			if(InvokeRequired)
+			{
+				Invoke(new AddLogEvent(server_OnLogEvent),new object[]{entry});
+				return;
+			}
+			//The log box ends its text at a '\0', as that of a chat message, so it shows a space
 			if(entry!=null)
-				LogBox.Text=entry+"\n"+LogBox.Text;
+				LogBox.Text=entry.Replace('\0',' ')+"\n"+LogBox.Text;
 		}
 
 		private void server_OnUserDelete(string name)
 		{
+			if(InvokeRequired)
+			{
+				Invoke(new UserDelete(server_OnUserDelete),new object[]{name});
+				return;
+			}
 			UserBox.Items.Remove(name);
 			NumUserLabel.Text=UserBox.Items.Count.ToString();
 		}

@@ -68,13 +68,17 @@ namespace Server
 					this.Send("L"+arg,pa.Data);
 					OnUserDelete(info.ClientName);
 					info.ClientName=arg;
+					info.LoggedIn=false;
 					OnUserAdd(info.ClientName);
 					break;
 
 				case PREFIX_UNICKED://UserNick
 					//check to make sure user is in database
 					if(userList.CheckPassword(info.ClientName,arg))
+					{
+						info.LoggedIn=true;
 						this.Send("M"+oldname,pa.Data);
+					}
 					else
 						this.Send("N"+oldname,pa.Data);
 					break;
@@ -93,7 +97,7 @@ namespace Server
 					break;
 
 				default:
-					OnLogEvent("Unknown Message Type: "+command+"-"+Char.GetNumericValue(command));
+					OnLogEvent("Unknown Message Type: "+command+"-"+(int)command);
 					break;
 			}
 		}
@@ -114,8 +118,8 @@ namespace Server
 		/// </summary>
 		private bool SendNickList(ClientInfo client,string lecture)
 		{
-			//check to see if lecture exists and user is part of
-			if(!courseList.LectureLogin(client.ClientName,lecture))
+			//check to see if user has logged in, lecture exists and user is part of
+			if(!client.LoggedIn||!courseList.LectureLogin(client.ClientName,lecture))
 			{
 				this.Send(']'+lecture,client.Parent);
 				return false;

@@ -192,7 +192,7 @@ namespace Server
 					return new UserList();
 				return list;
 			}
-			catch{return new UserList();}
+			catch(System.IO.FileNotFoundException){return new UserList();}
 		}
 		public bool CheckPassword(string user,string password)
 		{

@@ -378,10 +378,12 @@ namespace Server
 			// With no user selected there is nothing to reset.
 			if (curUser==null)
 				return;
-			curUser.Password="qwerty123";
+			byte[] random=new byte[9];
+			new System.Security.Cryptography.RNGCryptoServiceProvider().GetBytes(random);
+			curUser.Password=Convert.ToBase64String(random);
 			list.SaveList(UserDataFile);
 			MessageBox.Show(ParentForm,
-				curUser.Login+" password changed to \"qwerty123\"",
+				curUser.Login+" password changed to \""+curUser.Password+"\"",
 				"Password Reset",
 				MessageBoxButtons.OK,
 				MessageBoxIcon.Information);

@@ -138,7 +138,7 @@ namespace Server.Tests
 		}
 
 		[Fact]
-		public void ResetPasswordStoresTheDefaultAndSaysSo()
+		public void ResetPasswordStoresANewRandomPasswordAndSaysSo()
 		{
 			UserListControl c = Users(Helpers.Users());
 			Select(c, "UserListBox", 0);
@@ -159,7 +159,13 @@ namespace Server.Tests
 			Click(c, "ResetPasswordButton");
 			t.Stop();
 			Assert.Equal("Password Reset", shown);
-			Assert.True(UserList.GetList(file).CheckPassword("ann", "qwerty123"));
+			string password = UserList.GetList(file)["ann"].Password;
+			Assert.NotEqual("qwerty123", password);
+			Select(c, "UserListBox", 1);
+			t.Start();
+			Click(c, "ResetPasswordButton");
+			t.Stop();
+			Assert.NotEqual(password, UserList.GetList(file)["bob"].Password);
 		}
 
 		[Fact]
@@ -179,7 +185,7 @@ namespace Server.Tests
 		}
 
 		[Fact]
-		public void ListsReadBackAsWrittenAndAMissingFileIsEmpty()
+		public void ListsReadBackAsWrittenAMissingFileIsEmptyAndABrokenOneThrows()
 		{
 			Helpers.Users().SaveList(file);
 			User ann = UserList.GetList(file)["ann"];
@@ -189,6 +195,9 @@ namespace Server.Tests
 			Assert.Equal(new[] { "Intro", "prof", "ann" }, new[] { c.Name, c.Administrator, c.UsersEnrolled[0] });
 			Assert.Empty(UserList.GetList(file + ".missing"));
 			Assert.Empty(CourseList.GetList(file + ".missing"));
+			File.WriteAllText(file, File.ReadAllText(file).Substring(0, 200));
+			Assert.Throws<InvalidOperationException>(() => CourseList.GetList(file));
+			Assert.Throws<InvalidOperationException>(() => UserList.GetList(file));
 		}
 	}
 }

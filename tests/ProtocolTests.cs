@@ -39,6 +39,13 @@ namespace Server.Tests
 			Expect(c, "L" + nick);
 		}
 
+		void Login(TcpClient c, string nick, string password)
+		{
+			Nick(c, nick);
+			Say(c, "\x06" + password);
+			Expect(c, "M" + nick);
+		}
+
 		[Fact]
 		public void ChatGoesToEveryClient()
 		{
@@ -61,9 +68,7 @@ namespace Server.Tests
 		[Fact]
 		public void PasswordOfTheLoginIsAccepted()
 		{
-			Nick(a, "ann");
-			Say(a, "\x06secret");
-			Expect(a, "Mann");
+			Login(a, "ann", "secret");
 		}
 
 		[Fact]
@@ -87,24 +92,28 @@ namespace Server.Tests
 		[Fact]
 		public void StudentJoinsOnlyAnExistingCourseHeIsEnrolledIn()
 		{
-			Nick(a, "ann");
+			Login(a, "ann", "secret");
 			Say(a, "\x15" + "CS 101");
 			Expect(a, "^CS 101\x01" + "ann\x01" + "_CS 101\0ann");
 			Expect(b, "_CS 101\0ann");
-			Nick(b, "bob");
+			Login(b, "bob", "hunter2");
 			Say(b, "\x15" + "CS 101");
 			Expect(b, "]CS 101");
 			Say(b, "\x15" + "NOPE");
 			Expect(b, "]NOPE");
+			// A new nick is not logged in, even as an enrolled student.
+			Nick(b, "ann");
+			Say(b, "\x15" + "CS 101");
+			Expect(b, "]CS 101");
 			Say(b, "\0still here");
-			Expect(b, "F[ bob ] still here");
-			Expect(a, "F[ bob ] still here");
+			Expect(b, "F[ ann ] still here");
+			Expect(a, "F[ ann ] still here");
 		}
 
 		[Fact]
 		public void LecturerJoinGetsTheMembersWithNoBroadcast()
 		{
-			Nick(a, "ann");
+			Login(a, "ann", "secret");
 			Say(a, "\r" + "CS 101");
 			Expect(a, "^CS 101\x01" + "ann\x01");
 			Say(b, "\0next");

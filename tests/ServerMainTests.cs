@@ -23,6 +23,8 @@ namespace Server.Tests
 			Environment.CurrentDirectory = folder;
 			Users().SaveList("KudzuUsers.xml");
 			Courses().SaveList("KudzuCourses.xml");
+			// As under a debugger: a control touched from another thread than its own throws.
+			Control.CheckForIllegalCrossThreadCalls = true;
 			main = new ServerMain();
 			main.Show();
 			WaitFor(() => Field<ServerProtocol>(main, "server").userList != null && !main.Text.Contains("Loading"));
@@ -97,9 +99,11 @@ namespace Server.Tests
 			Say(a, "\x05" + "ann");
 			Expect(a, "Lann");
 			WaitFor(() => log.Text.StartsWith("\x05" + "ann\n"));
+			Say(a, "\0hi");
+			Expect(a, "F[ ann ] hi");
 			Say(a, "Zzz");
 			WaitFor(() => log.Text.StartsWith("Unknown Message Type: Z"));
-			Assert.StartsWith("Unknown Message Type: Z--1\nZzz\nRecieve Event\n\x05" + "ann\n", log.Text);
+			Assert.StartsWith("Unknown Message Type: Z-90\nZzz\nRecieve Event\n hi\nRecieve Event\n\x05" + "ann\n", log.Text);
 		}
 	}
 }
