@@ -52,7 +52,7 @@ namespace Server
 			OnLogEvent(data);
 			const char PREFIX_CHAT='\0';
 			const char PREFIX_NICK='\x05';
-			const char PREFIX_UNICKED='\x06';
+			const char PREFIX_PASSWORD='\x06';
 			const char PREFIX_COURSELIST='\x14';
 			const char PREFIX_STUDENTLIST='\x15';
 			const char PREFIX_LECTUREJOIN='\r';
@@ -72,7 +72,7 @@ namespace Server
 					OnUserAdd(info.ClientName);
 					break;
 
-				case PREFIX_UNICKED://UserNick
+				case PREFIX_PASSWORD://Password check
 					//check to make sure user is in database
 					if(userList.CheckPassword(info.ClientName,arg))
 					{
