@@ -124,7 +124,7 @@ namespace Server
 				this.Send(']'+lecture,client.Parent);
 				return false;
 			}
-			string data="^"+lecture.ToString()+'\x01';
+			string data="^"+lecture+'\x01';
 			Course_EnrolledUsers list;
 			list=courseList.GetLectureUserList(lecture);//Get Members
 			for(int i=0;i<list.Count;i++)//Append to Nickname List
